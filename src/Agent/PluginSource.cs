@@ -1,0 +1,9 @@
+namespace Torritix.Enterprise.Client.Framework.Agent
+{
+    /// <summary>
+    /// Class representing plugin source
+    /// </summary>
+    public class PluginSource
+    {
+    }
+}

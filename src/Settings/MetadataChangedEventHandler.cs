@@ -1,0 +1,10 @@
+using Torritix.Enterprise.Client.Framework.Contract.Settings;
+
+namespace Torritix.Enterprise.Client.Framework.Settings
+{
+    /// <summary>
+    /// Delegate for the MetadataChanged event.
+    /// </summary>
+    /// 
+    public delegate void MetadataChangedEventHandler( object sender, MetadataChangedEventArgs e );
+}

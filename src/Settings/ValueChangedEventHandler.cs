@@ -1,0 +1,8 @@
+namespace Torritix.Enterprise.Client.Framework.Settings
+{
+    /// <summary>
+    /// Delegate for the ValueChanged event.
+    /// </summary>
+    /// 
+    public delegate void ValueChangedEventHandler( object sender, ValueChangedEventArgs e );
+}
