@@ -4,6 +4,7 @@ using System.Linq;
 using Torritix.Asimov.Scheduler;
 using Torritix.Client.Framework.Agent;
 using Torritix.Client.Framework.Common.PluginSource;
+using Torritix.Enterprise.Client.Framework.Agent.ObjectExtension;
 using Torritix.Enterprise.Client.Framework.Notification;
 
 using FrameworkContractIContract = Torritix.Enterprise.Client.Framework.Contract.IContract;

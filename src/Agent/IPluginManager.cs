@@ -1,5 +1,4 @@
 using Torritix.Enterprise.Client.Framework.Scheduler;
-using Torritix.Enterprise.Client.Diagnostics.Trace.Classic;
 using Torritix.Enterprise.Client.Framework.Contract;
 using System;
 using System.Collections.Concurrent;

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Torritix.Asimov.Configuration.Transform;
-using Torritix.Asimov.Configuration.Transform.Configuration;
-using Torritix.Asimov.Configuration.Transform.Registry;
 using IO = System.IO;
 
 namespace Torritix.Enterprise.Client.Framework.Agent

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
 using Torritix.Enterprise.Client.Framework.Agent;
-using Torritix.Enterprise.Client.Diagnostics.Trace.Classic;
 using Torritix.Enterprise.Client.Framework.Contract;
 using Torritix.Enterprise.Client.Framework.Contract.Notification;
 

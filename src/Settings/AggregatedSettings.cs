@@ -3,14 +3,13 @@ using System.Linq;
 using System.Collections.Generic;
 using Torritix.Asimov.FrameworkCore;
 using Torritix.Asimov.Logger;
-using Torritix.Asimov.Serialization.Converter;
 using Contract = Torritix.Enterprise.Client.Framework.Contract;
 using ContractSettings = Torritix.Enterprise.Client.Framework.Contract.Settings;
 using Scheduler = Torritix.Enterprise.Client.Framework.Scheduler;
 using Request = Torritix.Enterprise.Client.Framework.Request;
-using Event = Torritix.Enterprise.Client.Framework.Event;
 
 using Torritix.Enterprise.Client.Framework.Agent;
+using Torritix.Enterprise.Client.Framework.Contract.Settings;
 
 namespace Torritix.Enterprise.Client.Framework.Settings
 {

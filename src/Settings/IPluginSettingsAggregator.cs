@@ -1,4 +1,3 @@
-using Torritix.Enterprise.Client.Diagnostics.Trace.Classic;
 using Torritix.Enterprise.Client.Framework.Contract;
 using Torritix.Enterprise.Client.Framework.Contract.Settings;
 

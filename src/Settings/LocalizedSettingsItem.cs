@@ -14,7 +14,7 @@ namespace Torritix.Enterprise.Client.Framework.Settings
 
         public Dictionary<string, string> ValueMap { get; private set; }
 
-        public LocalizedSettingsItem(string name, string description, Dictionary<string, string> valueMap)
+        public LocalizedSettingsItem(string name, string description, Dictionary<string, string> valueMap = null)
         {
             Name = name;
 

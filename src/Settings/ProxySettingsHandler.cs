@@ -14,7 +14,6 @@ using Contract = Torritix.Enterprise.Client.Framework.Contract;
 using ContractSettings = Torritix.Enterprise.Client.Framework.Contract.Settings;
 using Scheduler = Torritix.Enterprise.Client.Framework.Scheduler;
 using Request = Torritix.Enterprise.Client.Framework.Request;
-using Event = Torritix.Enterprise.Client.Framework.Event;
 
 namespace Torritix.Enterprise.Client.Framework.Settings
 {

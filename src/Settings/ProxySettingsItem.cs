@@ -3,14 +3,6 @@ using Torritix.Enterprise.Client.Framework.Contract.Settings;
 
 namespace Torritix.Enterprise.Client.Framework.Settings
 {
-    public delegate void SimpleSetProxyValueDelegate(object value);
-
-    public delegate Result SetProxyValueDelegate(object value);
-
-    public delegate object GetProxyValueDelegate();
-
-    public delegate bool IsActivePropertyDelegate();
-
     /// <summary>
     /// Exposes a setting owned elsewhere through callbacks; the value is never kept here.
     /// </summary>

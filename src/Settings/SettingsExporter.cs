@@ -1,13 +1,13 @@
 using System;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
+using Torritix.Asimov.Configuration;
 using Torritix.Asimov.Configuration.Transform;
 using Torritix.Enterprise.Client.Framework.Configuration;
 using Contract = Torritix.Enterprise.Client.Framework.Contract;
 using ContractSettings = Torritix.Enterprise.Client.Framework.Contract.Settings;
 using Scheduler = Torritix.Enterprise.Client.Framework.Scheduler;
 using Request = Torritix.Enterprise.Client.Framework.Request;
-using Event = Torritix.Enterprise.Client.Framework.Event;
 
 namespace Torritix.Enterprise.Client.Framework.Settings
 {

@@ -6,7 +6,6 @@ using Contract = Torritix.Enterprise.Client.Framework.Contract;
 using ContractSettings = Torritix.Enterprise.Client.Framework.Contract.Settings;
 using Scheduler = Torritix.Enterprise.Client.Framework.Scheduler;
 using Request = Torritix.Enterprise.Client.Framework.Request;
-using Event = Torritix.Enterprise.Client.Framework.Event;
 
 namespace Torritix.Enterprise.Client.Framework.Settings
 {
@@ -71,6 +70,7 @@ namespace Torritix.Enterprise.Client.Framework.Settings
             switch(owner)
             {
                 case ContractSettings.SettingsOwner.Central:
+                case ContractSettings.SettingsOwner.Component:
                     // Central items try the built-in localization first, then the custom one.
                     // Plug-in items use only the custom one.
                     localizedSettingsItem = _CentralLocalization.Get(name) ?? _CustomLocalization?.Get(name);

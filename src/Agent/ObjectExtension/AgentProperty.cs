@@ -1,4 +1,3 @@
-using Torritix.Enterprise.Client.Diagnostics.Trace.Classic;
 
 namespace Torritix.Enterprise.Client.Framework.Agent.ObjectExtension
 {
