@@ -611,8 +611,9 @@ namespace Torritix.Enterprise.Client.Framework
 				}
 			}
 
-			// Each argument is formatted with its ToString; an empty list gives an empty string.
-			var argsString = string.Join(", ", args);
+			// Each argument is formatted with its ToString; an empty or missing list gives an empty
+			// string.
+			var argsString = string.Join(", ", args ?? new Contract.Notification.NotificationArgument[0]);
 
 			_Logger.Info( string.Format( "Event->{0}: <{1}> [{2} | {3}] ({4})", typeof( TPlugin ).Name, eventId, source, eventType, argsString ) );
 			// The bound principle handles the event before the derived plugin's override.

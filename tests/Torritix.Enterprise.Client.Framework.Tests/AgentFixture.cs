@@ -19,9 +19,11 @@ namespace Torritix.Enterprise.Client.Framework.Tests
     {
         public static readonly string TemporaryFolder = Path.Combine(Path.GetTempPath(), "Torritix.Enterprise.Client.Framework.Tests");
 
+        private const string PLUGINS_CONFIG = "<Plugins><Unlicensed><Entry>ITest</Entry></Unlicensed><Blocked><Entry>IBlocked</Entry></Blocked></Plugins>";
+
         public StandInAgent Agent { get; } = new StandInAgent();
         public AgentPluginStorage Storage { get; }
-        public EventManager EventManager { get; } = new EventManager();
+        public IEventManager EventManager { get; } = new EventManager();
         public InMemoryScheduler Scheduler { get; } = new InMemoryScheduler();
         public PluginManager Manager { get; }
 
@@ -34,10 +36,14 @@ namespace Torritix.Enterprise.Client.Framework.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TemporaryFolder, "LocalApplicationData"));
             PluginAddonProvider.Current = new RecordingAddonProvider();
 
-            string configPathName = WriteFile("Plugins.config", "<Plugins><Unlicensed><Entry>ITest</Entry></Unlicensed></Plugins>");
+            string configPathName = WriteFile("Plugins.config", PLUGINS_CONFIG);
             Storage = new AgentPluginStorage(Agent);
             Storage.SetEventManager(EventManager);
             Storage.SetScheduler(Scheduler);
+            foreach (var plugin in Storage.LoadPlugins(new[] { new DirectoryPluginSource(AppContext.BaseDirectory, new[] { "Torritix.Tests.Plugin.Bootstrap.dll" }) }))
+            {
+                Storage.StartPlugin(plugin);
+            }
             Manager = new PluginManager(configPathName, AppContext.BaseDirectory);
             Storage.SetPluginManager(Manager);
             Manager.Create(Storage);
@@ -49,6 +55,34 @@ namespace Torritix.Enterprise.Client.Framework.Tests
             string pathName = Path.Combine(TemporaryFolder, fileName);
             File.WriteAllText(pathName, text);
             return pathName;
+        }
+
+        /// <summary>
+        /// Reads the fixture's plugins config again: the lists are kept once per process, so a
+        /// test that reads another config puts them back.
+        /// </summary>
+        public static void RestorePluginsConfig()
+        {
+            new PluginSourcesManager(WriteFile("Plugins.config", PLUGINS_CONFIG));
+        }
+
+        /// <summary>
+        /// What the action logged to standard error.
+        /// </summary>
+        public static string CaptureLog(Action action)
+        {
+            TextWriter error = Console.Error;
+            var writer = new StringWriter();
+            Console.SetError(writer);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetError(error);
+            }
+            return writer.ToString();
         }
 
         public void Dispose()

@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using Torritix.Enterprise.Client.Framework.Agent;
 using Torritix.Enterprise.Client.Framework.Contract.Common;
 using Torritix.Enterprise.Client.Framework.Contract.Settings;
 using Torritix.Enterprise.Client.Framework.Contract.Test;
 using Torritix.Enterprise.Client.Framework.Settings;
 using Torritix.Client.Framework.Agent;
+using Torritix.Tests.Plugin.Bootstrap;
 using Torritix.Tests.Plugin.Test;
 using Xunit;
 
@@ -38,6 +40,54 @@ namespace Torritix.Enterprise.Client.Framework.Tests
             Assert.Null(TestPlugin.Instance.PluginSettings);
             Assert.Contains("plugin OnStop", TestPlugin.Calls);
             _Fixture.Storage.StartPlugin(TestPlugin.Instance);
+        }
+
+        [Fact]
+        public void ThrowInAStepGivesItsFailedStateIsLoggedAndEveryChangeIsRaised()
+        {
+            var plugin = (IManagedPlugin)FailingPlugin.Instance;
+            var states = new List<PluginState>();
+            plugin.PluginStateChanged += (sender, e) => states.Add(e.ValueTo.State);
+            try
+            {
+                FailingPlugin.ThrowOnStart = true;
+                string log = AgentFixture.CaptureLog(() => ((IAgentPlugin)plugin).OnStartPlugin());
+                Assert.Equal(PluginState.FailedOnStart, plugin.PluginStateInfo.State);
+                Assert.Contains("Plugin start error", log);
+                Assert.False(_Fixture.Manager.TryActivatePlugin(typeof(IFailing), out _));
+
+                plugin.PluginStateInfo = PluginStateInfo.Inactive;
+                FailingPlugin.ThrowOnActivate = true;
+                log = AgentFixture.CaptureLog(() => plugin.OnActivatePlugin());
+                Assert.Equal(PluginState.FailedOnActivate, plugin.PluginStateInfo.State);
+                Assert.Contains("Plugin activate error", log);
+
+                plugin.PluginStateInfo = PluginStateInfo.Inactive;
+                FailingPlugin.ThrowOnActivate = false;
+                plugin.OnActivatePlugin();
+                FailingPlugin.ThrowOnDeactivate = true;
+                log = AgentFixture.CaptureLog(() => plugin.OnDeactivatePlugin());
+                Assert.Equal(PluginState.FailedOnDeactivate, plugin.PluginStateInfo.State);
+                Assert.Contains("Plugin deactivate error", log);
+
+                FailingPlugin.ThrowOnStop = true;
+                log = AgentFixture.CaptureLog(() => ((IAgentPlugin)plugin).OnStopPlugin());
+                Assert.Equal(PluginState.FailedOnStop, plugin.PluginStateInfo.State);
+                Assert.Contains("Plugin stop error", log);
+
+                Assert.Equal(new[]
+                {
+                    PluginState.FailedOnStart, PluginState.Inactive, PluginState.Activating, PluginState.FailedOnActivate,
+                    PluginState.Inactive, PluginState.Activating, PluginState.Active, PluginState.Deactivating, PluginState.FailedOnDeactivate,
+                    PluginState.FailedOnStop,
+                }, states);
+            }
+            finally
+            {
+                FailingPlugin.ThrowOnStart = FailingPlugin.ThrowOnActivate = FailingPlugin.ThrowOnDeactivate = FailingPlugin.ThrowOnStop = false;
+                ((IAgentPlugin)plugin).OnStartPlugin();
+                plugin.PluginStateInfo = PluginStateInfo.Inactive;
+            }
         }
     }
 }
