@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Torritix.Client.Framework.Agent;
+using Torritix.Enterprise.Client.Framework.Agent;
+using Torritix.Enterprise.Client.Framework.Contract;
 using Torritix.Enterprise.Client.Framework;
 using Torritix.Enterprise.Client.Framework.Contract.Common;
 using Torritix.Enterprise.Client.Framework.Contract.Notification;
@@ -30,6 +33,11 @@ namespace Torritix.Tests.Plugin.Test
 
         public static bool ThrowOnActivate;
 
+        /// <summary>
+        /// What a change of the Proxy.Refused item returns.
+        /// </summary>
+        public static Result RefusedResult;
+
         public static bool ThrowOnCall;
 
         public TestPlugin(IAgent agent) : base(agent)
@@ -46,6 +54,11 @@ namespace Torritix.Tests.Plugin.Test
             DisableNotifying();
         }
 
+        protected override IPluginSettingsWirable CreateSettings()
+        {
+            return new TestPluginSettings(Storage, CommandRouter, CreateSettingsLocalization());
+        }
+
         protected override ISettingsLocalization CreateSettingsLocalization()
         {
             return new TestLocalization();
@@ -58,6 +71,7 @@ namespace Torritix.Tests.Plugin.Test
                 new ProxySettingsHandler(new[]
                 {
                     new ProxySettingsItem(new SettingsName("Proxy.Value"), value => ProxyValue = value, () => ProxyValue, new SettingsMetadata("A value kept by the plugin", null, false, false, false)),
+                    new ProxySettingsItem(new SettingsName("Proxy.Refused"), value => RefusedResult, () => 0, new SettingsMetadata("An item whose changes return RefusedResult", null, false, false, false)),
                     new ProxySettingsItem(new SettingsName("Proxy.Inactive"), value => ProxyValue = value, () => ProxyValue, () => IsProxyActive, new SettingsMetadata("An item that is active only at times", null, false, false, false)),
                 }),
                 new StaticSettingsHandler<TestSettings>(),
@@ -120,6 +134,61 @@ namespace Torritix.Tests.Plugin.Test
             {
                 throw new InvalidOperationException(call + " fails");
             }
+        }
+    }
+
+    /// <summary>
+    /// The plugin's settings with one item of its own, Override.Value, and, while IsDuplicating,
+    /// a second Proxy.Value in its lists.
+    /// </summary>
+    public sealed class TestPluginSettings : PluginSettings<TestPlugin>
+    {
+        private static readonly SettingsName OVERRIDE_NAME = new SettingsName("Override.Value");
+
+        private const string DESCRIPTION = "An item of the plugin's settings";
+
+        public static object OverrideValue = "Overridden";
+
+        public static bool IsDuplicating;
+
+        public TestPluginSettings(IPluginStorage storage, IPluginCommandRouter commandRouter, ISettingsLocalization settingsLocalization)
+            : base(storage, commandRouter, settingsLocalization)
+        {
+        }
+
+        protected override Result OnSetValue(SettingsName name, object value)
+        {
+            if (name != OVERRIDE_NAME)
+            {
+                return base.OnSetValue(name, value);
+            }
+            OverrideValue = value;
+            return SettingsChangeResult.Success();
+        }
+
+        protected override SettingsItem OnGetItem(SettingsName name)
+        {
+            return name == OVERRIDE_NAME ? CreateItem(OVERRIDE_NAME, OverrideValue) : base.OnGetItem(name);
+        }
+
+        protected override IReadOnlyList<SettingsItem> OnGetItemList(string pattern, Predicate<SettingsBaseItemMetadata> metadataFilter)
+        {
+            var items = new List<SettingsItem>();
+            if (Regex.IsMatch(OVERRIDE_NAME, "^" + Regex.Escape(pattern).Replace("\\*", ".+?") + "$")
+                && (metadataFilter == null || metadataFilter(new SettingsBaseItemMetadata(DESCRIPTION, null, false, false, false))))
+            {
+                items.Add(CreateItem(OVERRIDE_NAME, OverrideValue));
+            }
+            if (IsDuplicating)
+            {
+                items.Add(CreateItem(new SettingsName("Proxy.Value"), 0));
+            }
+            return items;
+        }
+
+        private SettingsItem CreateItem(SettingsName name, object value)
+        {
+            return SettingsItemBuilder.Create(SettingsOwner.Plugin, name, value, DESCRIPTION, null, false, false, false);
         }
     }
 
