@@ -302,8 +302,8 @@ namespace Torritix.Enterprise.Client.Framework.Settings
         }
 
         /// <summary>
-        /// Passes each metadata value as a present Optional, so all five fields are overwritten;
-        /// the rule expressions are left untouched.
+        /// Passes the metadata's optional values on, so only the fields it holds change; the rule
+        /// expressions are left untouched.
         /// </summary>
         internal void Update(Contract.Settings.SettingsBaseItemMetadata metadata)
         {

@@ -71,8 +71,8 @@ namespace Torritix.Enterprise.Client.Framework.Settings
             {
                 case ContractSettings.SettingsOwner.Central:
                 case ContractSettings.SettingsOwner.Component:
-                    // Central items try the built-in localization first, then the custom one.
-                    // Plug-in items use only the custom one.
+                    // Central and component items try the built-in localization first, then the
+                    // custom one. Plug-in items use only the custom one.
                     localizedSettingsItem = _CentralLocalization.Get(name) ?? _CustomLocalization?.Get(name);
                     break;
                 case ContractSettings.SettingsOwner.Plugin:

@@ -67,8 +67,7 @@ namespace Torritix.Enterprise.Client.Framework.Settings
             };
         }
         /// <summary>
-        /// Copies every field from the given metadata, since each value converts to an Optional
-        /// that has a value; nothing from this instance survives.
+        /// Copies the fields that the given metadata holds; the others keep this instance's value.
         /// </summary>
         internal SettingsMetadata Update(SettingsBaseItemMetadata metadata)
         {
