@@ -34,7 +34,7 @@ namespace Torritix.Enterprise.Client.Framework.Request
         /// </summary>
         public static RequestContext Create(ExternalRequestContext externalContext)
         {
-            return new RequestContext(externalContext ?? throw new ArgumentNullException(nameof(externalContext)));
+            return new RequestContext(externalContext);
         }
 
         /// <summary>
