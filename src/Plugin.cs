@@ -749,10 +749,11 @@ namespace Torritix.Enterprise.Client.Framework
 					this.OnActivate();
 
 					// OnActivate may leave System or ActiveByDependency, and both are turned into
-					// Active. An untouched Activating state stays as it is, so handlers are not
-					// attached.
+					// Active; so is an untouched Activating state, as an untouched Deactivating
+					// state ends Inactive.
 					if (PluginStateInfo.State == PluginState.System ||
-					    PluginStateInfo.State == PluginState.ActiveByDependency)
+					    PluginStateInfo.State == PluginState.ActiveByDependency ||
+					    PluginStateInfo.State == PluginState.Activating)
 					{
 						PrivatePluginStateInfo = PluginStateInfo.Active;
 					}

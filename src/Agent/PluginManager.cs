@@ -100,7 +100,7 @@ namespace Torritix.Enterprise.Client.Framework.Agent
 
         public Task CreateTask { get { return _CreateTaskCompletion.Task; } }
         
-        public bool IsCreated { get { return CreateTask.IsCompleted; } }
+        public bool IsCreated { get { return CreateTask.Status == TaskStatus.RanToCompletion; } }
 
         /// <summary>
         /// Class constructor
@@ -148,8 +148,8 @@ namespace Torritix.Enterprise.Client.Framework.Agent
             {
                 return;
             }
-            // Only one caller gets past this gate. If anything below throws, the flag stays 1 and
-            // the task never completes, so later calls also return without doing anything.
+            // Only one caller gets past this gate. If anything below throws, the task faults with
+            // the exception, so awaiters see it and later calls return without doing anything.
             if ( Interlocked.CompareExchange( ref _IsCreateRunning, 1, 0 ) != 0 )
             {
                 return;
@@ -162,11 +162,19 @@ namespace Torritix.Enterprise.Client.Framework.Agent
 
             _Storage = pluginStorage;
 
-            // Bootstrap plug-ins are registered before the configured ones. A configured contract
-            // with the same type then makes Dictionary.Add throw.
-            AddBootstrapPlugins();
+            try
+            {
+                // Bootstrap plug-ins are registered before the configured ones. A configured contract
+                // with the same type then makes Dictionary.Add throw.
+                AddBootstrapPlugins();
 
-            LoadPlugins();
+                LoadPlugins();
+            }
+            catch ( Exception ex )
+            {
+                _CreateTaskCompletion.TrySetException( ex );
+                throw;
+            }
 
             // The first idle check runs one interval after Create, never immediately.
             _UpdatePluginStateTimer.Change( UPDATE_PLUGIN_STATE_INTERVAL, UPDATE_PLUGIN_STATE_INTERVAL );
@@ -344,9 +352,8 @@ namespace Torritix.Enterprise.Client.Framework.Agent
                     return false;
 
                 case PluginState.Starting:
-                    // Blocks the calling thread for up to the activation limit. The wait only ends
-                    // when the plug-in reports a change to Active; if it is already Active when
-                    // the handler is attached, the wait runs for the full limit.
+                    // Blocks the calling thread until the plug-in is Active, for up to the
+                    // activation limit.
                     if (WaitForState(pluginInfo.ManagedPlugin, PluginState.Active, ON_ACTIVATE_TIMEOUT))
                     {
                         goto case PluginState.Active;
@@ -628,8 +635,8 @@ namespace Torritix.Enterprise.Client.Framework.Agent
         }
 
         /// <summary>
-        /// Blocks until the plug-in raises a change to the wanted state or the timeout expires. A
-        /// state reached before the handler is attached is missed.
+        /// Blocks until the plug-in is in the wanted state or the timeout expires; a state reached
+        /// before the handler is attached counts too.
         /// </summary>
         private bool WaitForState(IManagedPlugin managedPlugin, PluginState state, TimeSpan timeout)
         {
@@ -656,6 +663,10 @@ namespace Torritix.Enterprise.Client.Framework.Agent
                     managedPlugin.PluginStateChanged += stateChangedHandler;
                     try
                     {
+                        if (managedPlugin.PluginStateInfo.State == state)
+                        {
+                            return true;
+                        }
                         // Result wraps an exception from the handler in an AggregateException.
                         return completion.Task.Result;
                     }

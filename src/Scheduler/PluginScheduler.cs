@@ -73,7 +73,11 @@ namespace Torritix.Enterprise.Client.Framework.Scheduler
 
         private void Scheduler_EventExpired(Object source, SchedulerEventArgs e)
         {
-            OnEventExpired(new PluginSchedulerEventArgs(e));
+            // The shared scheduler raises every owner's events; only this plugin's own are passed on.
+            if (Delegate(contractName => _Scheduler.GetEvents(contractName), result => result.Contains(e.ScheduledEvent)))
+            {
+                OnEventExpired(new PluginSchedulerEventArgs(e));
+            }
         }
         private void Scheduler_EventDataChanged(Object source, DataChangedEventArgs e)
         {

@@ -81,7 +81,7 @@ namespace Torritix.Enterprise.Client.Framework.Settings
         {
             lock (_ItemList)
             {
-                // Update returns a new metadata object, and that result is not stored here.
+                // Update changes the stored metadata in place.
                 GetItemNode(name).Value.Metadata.Update(metadata);
 
                 return SettingsChangeResult.Success();

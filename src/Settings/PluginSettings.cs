@@ -94,9 +94,9 @@ namespace Torritix.Enterprise.Client.Framework.Settings
 				}
 
 				// The value's own TypeConverter is used so that the text matches how the allowed
-				// values are written, with ToString as the fallback.
+				// values are written, in the invariant culture, with ToString as the fallback.
 				TypeConverter converter = TypeDescriptor.GetConverter(value.GetType());
-				string stringValue = converter.CanConvertTo(typeof(string)) ? converter.ConvertToString(value) : value.ToString();
+				string stringValue = converter.CanConvertTo(typeof(string)) ? converter.ConvertToInvariantString(value) : value.ToString();
 				if (supportedValues.All(item => item.Invariant != stringValue))
 				{
 					throw new UnsupportedValueException($"Value ({stringValue}) does not match any of the supported values");

@@ -153,7 +153,10 @@ namespace Torritix.Enterprise.Client.Framework.Settings
             {
                 // A failing value or flag function breaks into an attached debugger, then the
                 // exception is rethrown unchanged.
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached)
+                {
+                    System.Diagnostics.Debugger.Break();
+                }
                 throw;
             }
         }

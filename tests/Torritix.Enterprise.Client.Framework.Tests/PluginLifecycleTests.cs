@@ -43,6 +43,22 @@ namespace Torritix.Enterprise.Client.Framework.Tests
         }
 
         [Fact]
+        public void PluginWithoutItsOwnActivationEndsActive()
+        {
+            var plugin = (IManagedPlugin)BlockedPlugin.Instance;
+            plugin.PluginStateInfo = PluginStateInfo.Inactive;
+            try
+            {
+                Assert.Equal(PluginState.Active, _Fixture.Manager.ActivatePlugin(typeof(IBlocked)).PluginStateInfo.State);
+                Assert.Equal(PluginState.Inactive, _Fixture.Manager.DeactivatePlugin(typeof(IBlocked)).PluginStateInfo.State);
+            }
+            finally
+            {
+                plugin.PluginStateInfo = PluginStateInfo.Blocked;
+            }
+        }
+
+        [Fact]
         public void ThrowInAStepGivesItsFailedStateIsLoggedAndEveryChangeIsRaised()
         {
             var plugin = (IManagedPlugin)FailingPlugin.Instance;

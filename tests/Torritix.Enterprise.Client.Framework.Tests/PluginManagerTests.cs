@@ -105,6 +105,7 @@ namespace Torritix.Enterprise.Client.Framework.Tests
                 var exception = Assert.Throws<InvalidOperationException>(() => manager.Create(storage));
                 Assert.Contains("more than one plug-in", exception.Message);
                 Assert.False(manager.IsCreated);
+                Assert.Same(exception, manager.CreateTask.Exception.InnerException);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Torritix.Enterprise.Client.Framework.Contract;
 using Torritix.Enterprise.Client.Framework.Contract.Settings;
@@ -63,6 +64,17 @@ namespace Torritix.Enterprise.Client.Framework.Tests
             Assert.Throws<UnsupportedValueException>(() => _Settings.SetValue(Name("AllowedNetworkType"), "Bluetooth"));
             Assert.Throws<UnsupportedValueException>(() => _Settings.SetValue(Name("AllowedNetworkType"), null));
             Assert.Equal(NetworkType.Ethernet, _Settings.GetValue(Name("AllowedNetworkType")));
+
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(SuccessChangeState.Applied, ((SuccessChangeResult)_Settings.SetValue(Name("Ratio"), 1.5)).State);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -72,7 +72,7 @@ namespace Torritix.Enterprise.Client.Framework.Tests
                 IPluginScheduledEvent daily = scheduler.RegisterEveryNumberOfDaysEvent(10, 3, time);
                 IPluginScheduledEvent weekly = scheduler.RegisterWeeklyEvent(11, now.DayOfWeek, time);
                 IPluginScheduledEvent monthly = scheduler.RegisterMonthlyEvent(12, now.Day, time);
-                FailingPlugin.Instance.Scheduler.RegisterWeeklyEvent(13, DayOfWeek.Monday, time);
+                FailingPlugin.Instance.Scheduler.RegisterWeeklyEvent(13, now.DayOfWeek, time);
 
                 Assert.Equal((PluginRecurrenceType.EveryNumberOfDays, 3, time), (daily.RecurrenceType, daily.DayInterval, daily.TimeOfDay));
                 Assert.Equal((PluginRecurrenceType.Weekly, now.DayOfWeek, time), (weekly.RecurrenceType, weekly.DayOfWeek, weekly.TimeOfDay));
@@ -81,6 +81,8 @@ namespace Torritix.Enterprise.Client.Framework.Tests
                 Assert.Throws<InvalidOperationException>(() => scheduler.RegisterOneTimeEvent(10, now));
 
                 Assert.True(SpinWait.SpinUntil(() => fired.Count(e => e.ScheduledFor == now.Date + time) == 3, WAIT));
+                Thread.Sleep(300);
+                Assert.DoesNotContain(fired, e => e.ScheduledEvent.EventID.Equals((EventID)13));
                 Assert.True(scheduler.UnregisterEvent(10));
                 Assert.False(scheduler.UnregisterEvent(10));
             }

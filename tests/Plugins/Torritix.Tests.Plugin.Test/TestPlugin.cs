@@ -221,6 +221,12 @@ namespace Torritix.Tests.Plugin.Test
             get { return Get(NetworkType.Wifi, new SettingsMetadata("Network of the test service", new[] { "Wifi", "Ethernet" }, false, false, false)); }
             set { Set(value); }
         }
+
+        public static Torritix.Asimov.Configuration.ConfigValue<double> Ratio
+        {
+            get { return Get(0.5, new SettingsMetadata("Ratio of the test service", new[] { "0.5", "1.5" }, false, false, false)); }
+            set { Set(value); }
+        }
     }
 
     /// <summary>
