@@ -581,7 +581,7 @@ namespace Torritix.Enterprise.Client.Framework
 				return new List<SettingsItem>().AsReadOnly();
 			}
 
-			return ((ISettingsDescriptor<SettingsItem, Predicate>) PluginSettings).GetItemList( pattern, metadataFilter );
+			return PluginSettings.GetItemList( pattern, metadataFilter );
 		}
 		#endregion
 

@@ -397,26 +397,26 @@ namespace Torritix.Enterprise.Client.Framework.Agent
         {
             VerifyCreated();
 
-            PluginInfo result;
-            if (!_ContractTypePluginInfoMap.TryGetValue(contractType, out result))
+            PluginInfo pluginInfo;
+            if (!_ContractTypePluginInfoMap.TryGetValue(contractType, out pluginInfo))
             {
                 throw new ArgumentException(string.Format("Plugin with contract type {0} not exist", contractType));
             }
 
-            managedPlugin = result.ManagedPlugin;
+            managedPlugin = pluginInfo.ManagedPlugin;
 
-            switch (result.ManagedPlugin.PluginStateInfo.State)
+            switch (pluginInfo.ManagedPlugin.PluginStateInfo.State)
             {
                 case PluginState.Active:
                     // Runs synchronously with no time limit, unlike activation.
-                    result.ManagedPlugin.OnDeactivatePlugin();
+                    pluginInfo.ManagedPlugin.OnDeactivatePlugin();
 
-                    if (result.ManagedPlugin.PluginStateInfo.State == PluginState.Inactive)
+                    if (pluginInfo.ManagedPlugin.PluginStateInfo.State == PluginState.Inactive)
                     {
                         goto case PluginState.Inactive;
                     }
                     //failed to deactivate
-                    exception = InvalidPluginStateException.Create(result.ManagedPlugin.PluginStateInfo);
+                    exception = InvalidPluginStateException.Create(pluginInfo.ManagedPlugin.PluginStateInfo);
                     return false;
 
                 case PluginState.Destroying:
@@ -426,31 +426,31 @@ namespace Torritix.Enterprise.Client.Framework.Agent
                 case PluginState.Disposing:
                 case PluginState.Disposed:
                     //failed to deactivate
-                    exception = InvalidPluginStateException.Create(result.ManagedPlugin.PluginStateInfo);
+                    exception = InvalidPluginStateException.Create(pluginInfo.ManagedPlugin.PluginStateInfo);
                     return false;
 
                 case PluginState.Starting:
-                    if (WaitForState(result.ManagedPlugin, PluginState.Active, ON_ACTIVATE_TIMEOUT))
+                    if (WaitForState(pluginInfo.ManagedPlugin, PluginState.Active, ON_ACTIVATE_TIMEOUT))
                     {
                         goto case PluginState.Active;
                     }
                     //failed to deactivate
-                    exception = InvalidPluginStateException.Create(result.ManagedPlugin.PluginStateInfo);
+                    exception = InvalidPluginStateException.Create(pluginInfo.ManagedPlugin.PluginStateInfo);
                     return false;
 
                 case PluginState.Deactivating:
-                    if (WaitForState(result.ManagedPlugin, PluginState.Inactive, ON_DEACTIVATE_TIMEOUT))
+                    if (WaitForState(pluginInfo.ManagedPlugin, PluginState.Inactive, ON_DEACTIVATE_TIMEOUT))
                     {
                         goto case PluginState.Inactive;
                     }
                     //failed to deactivate
-                    exception = InvalidPluginStateException.Create(result.ManagedPlugin.PluginStateInfo);
+                    exception = InvalidPluginStateException.Create(pluginInfo.ManagedPlugin.PluginStateInfo);
                     return false;
 
                 case PluginState.StartFailed:
                 case PluginState.StopFailed:
                     //failed to deactivate
-                    exception = InvalidPluginStateException.Create(result.ManagedPlugin.PluginStateInfo);
+                    exception = InvalidPluginStateException.Create(pluginInfo.ManagedPlugin.PluginStateInfo);
                     return false;
 
                 case PluginState.Inactive:
@@ -511,19 +511,19 @@ namespace Torritix.Enterprise.Client.Framework.Agent
                 string wildcard = ContractNameToPluginWildcard(contractName);
                 // The folder and wildcard are the only filter here, so file names in the plug-in
                 // folder decide which plug-ins get loaded.
-                List<IContract> plugin = _Storage.LoadPlugins(new PluginSource[] { new DirectoryPluginSource(_PluginFolder, new []{wildcard}, null) });
+                List<IContract> pluginList = _Storage.LoadPlugins(new PluginSource[] { new DirectoryPluginSource(_PluginFolder, new []{wildcard}, null) });
 
-                if (plugin.Count < 1)
+                if (pluginList.Count < 1)
                 {
                     _Logger.Warn("LoadPlugins: No plugins found with \"" + wildcard + "\" pattern");
                     continue;
                 }
-                if (plugin.Count > 1)
+                if (pluginList.Count > 1)
                 {
                     throw new InvalidOperationException("Agent found more than one plug-in matching: " + wildcard + ".");
                 }
 
-                var managedPlugin = (IManagedPlugin)plugin.First();
+                var managedPlugin = (IManagedPlugin)pluginList.First();
                 var contractPlugin = managedPlugin as IContract;
                 if (contractPlugin != null)
                 {

@@ -101,8 +101,8 @@ namespace Torritix.Enterprise.Client.Framework.Scheduler
                                                            Func<TOriginalResult, TResult> translate)
         {
             // The contract type name is the owner key for every scheduler call.
-            string pluginName = PluginMetadata<TPlugin>.ContractType.Name;
-            return translate(execute(pluginName));
+            string contractName = PluginMetadata<TPlugin>.ContractType.Name;
+            return translate(execute(contractName));
         }
 
         private readonly bool _LeaveActive;

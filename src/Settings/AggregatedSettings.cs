@@ -68,12 +68,12 @@ namespace Torritix.Enterprise.Client.Framework.Settings
 
         public IReadOnlyList<ContractSettings.SettingsItem> GetItemList(string pattern, Predicate<ContractSettings.SettingsBaseItemMetadata> metadataFilter)
         {
-            var itemList = _Storage.FindPluginsByType(typeof(IPluginSettings)).Cast<IPluginSettings>().ToList();
+            var pluginList = _Storage.FindPluginsByType(typeof(IPluginSettings)).Cast<IPluginSettings>().ToList();
 
             // The first plug-in that implements a known contract interface and whose
             // "InterfaceName." is a prefix of the pattern is chosen. For "IFoo.Net.*" with IFoo
             // known, the prefix is "IFoo." and the plug-in is queried with "Net.*".
-            var selectedTargetPlugin = itemList.SelectMany(item => item.GetType().GetInterfaces().Where(Contract.ContractManager.Contains).Select(subItem => subItem.Name + ".").Where(pattern.StartsWith), (plugin, prefix) => new { Plugin = plugin, Prefix = prefix }).FirstOrDefault();
+            var selectedTargetPlugin = pluginList.SelectMany(item => item.GetType().GetInterfaces().Where(Contract.ContractManager.Contains).Select(subItem => subItem.Name + ".").Where(pattern.StartsWith), (plugin, prefix) => new { Plugin = plugin, Prefix = prefix }).FirstOrDefault();
 
             if(selectedTargetPlugin != null)
             {
@@ -85,7 +85,7 @@ namespace Torritix.Enterprise.Client.Framework.Settings
             // With no matching prefix, every plug-in is queried with the full pattern. Items are
             // deduplicated by name, so when two plug-ins return the same name, the earlier one in
             // the list wins.
-            return itemList.SelectMany(item => item.GetItemList(pattern, metadataFilter), (plugin, settingsItem) => settingsItem).Distinct(new PluginSettingsItemComparer()).ToList().AsReadOnly();
+            return pluginList.SelectMany(item => item.GetItemList(pattern, metadataFilter), (plugin, settingsItem) => settingsItem).Distinct(new PluginSettingsItemComparer()).ToList().AsReadOnly();
         }
 
         private void Execute(ContractSettings.SettingsName name, Action<IPluginSettings> pluginAction, Action generalAction)

@@ -25,7 +25,7 @@ namespace Torritix.Enterprise.Client.Framework.Settings
             (
                 new SettingsName(".InitializationTimeout"),
                 TimeSpan.FromSeconds(30.0),
-                context => (int)(NetworkType)context.Settings.GetValue(new SettingsName("ITest.AllowedNetworkType")) == 1 ? (object)TimeSpan.FromSeconds(60.0) : context.Item.Value,
+                context => (NetworkType)context.Settings.GetValue(new SettingsName("ITest.AllowedNetworkType")) == NetworkType.Cellular ? (object)TimeSpan.FromSeconds(60.0) : context.Item.Value,
                 PersistentSettingsItem.DEFAULT_IS_VALID_EXPRESSION,
                 new PersistentSettingsItemMetadata("Amount of time allowed for a plugin to initialize until it is deemed non-functioning", null, isReadOnly: false, PersistentSettingsItemMetadata.DEFAULT_IS_READ_ONLY_EXPRESSION, isInternal: false, PersistentSettingsItemMetadata.DEFAULT_IS_INTERNAL_EXPRESSION, isLocked: false, PersistentSettingsItemMetadata.DEFAULT_IS_LOCKED_EXPRESSION)
             ),

@@ -213,9 +213,9 @@ namespace Torritix.Enterprise.Client.Framework.Settings
         {
             // "*" matches one or more characters, not zero, and "?" matches exactly one. So "A.*"
             // does not match "A." itself.
-            var prefix = "^" + Regex.Escape(pattern).Replace("\\*", ".+?").Replace("\\?", ".") + "$";
+            var regexPattern = "^" + Regex.Escape(pattern).Replace("\\*", ".+?").Replace("\\?", ".") + "$";
 
-            var regex = new Regex(prefix, RegexOptions.Compiled);
+            var regex = new Regex(regexPattern, RegexOptions.Compiled);
 
             if(metadataFilter == null)
             {

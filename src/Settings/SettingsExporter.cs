@@ -58,9 +58,9 @@ namespace Torritix.Enterprise.Client.Framework.Settings
 
             // Same wildcard rules as the proxy handler: "*" is one or more characters, "?" is
             // exactly one.
-            var prefix = "^" + Regex.Escape(pattern).Replace("\\*", ".+?").Replace("\\?", ".") + "$";
+            var regexPattern = "^" + Regex.Escape(pattern).Replace("\\*", ".+?").Replace("\\?", ".") + "$";
 
-            _PatternRegex = new Regex(prefix, RegexOptions.Compiled);
+            _PatternRegex = new Regex(regexPattern, RegexOptions.Compiled);
             
             _MetadataFilter = metadataFilter;
 

@@ -21,11 +21,11 @@ namespace Torritix.Enterprise.Client.Framework.Settings
 
         static SettingsProxy()
         {
-            Type settingsProxyType = typeof(TSettings);
+            Type settingsType = typeof(TSettings);
 
             // Matching is by name only; a public static method with that name but parameters or a
             // return value makes CreateDelegate throw, which fails type initialization.
-            foreach (MethodInfo methodInfo in settingsProxyType.GetMethods(BindingFlags.Static | BindingFlags.Public))
+            foreach (MethodInfo methodInfo in settingsType.GetMethods(BindingFlags.Static | BindingFlags.Public))
             {
                 switch (methodInfo.Name)
                 {
